@@ -11,7 +11,7 @@ namespace GalviTia.Data {
         private SQLiteCommand _command = new SQLiteCommand();
 
         public Database() {
-            string dp = "data\\word.sdb";
+            string dp = Path.Combine("data", "word.sdb");
 
             _connectionString = "Data Source={0};Version=3;New=False;Compress=True;";
 

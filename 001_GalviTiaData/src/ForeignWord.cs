@@ -95,7 +95,7 @@ namespace GalviTia.Data {
             ExecuteQuery(sql, ps, out a);
             int i = 0;
             if(a != null) {
-                i = (int)a;
+                i = Convert.ToInt32(a);
             }
             return i;
         }

@@ -85,7 +85,7 @@ namespace GalviTia.Install
                 {
                     System.IO.Directory.CreateDirectory(path + "data");
                 }
-                path = path + @"data\word.sdb";
+                path = System.IO.Path.Combine(path + "data", "word.sdb");
                 if (!System.IO.File.Exists(path))
                 {
                     System.IO.Stream wordStream = null;

@@ -68,7 +68,7 @@ namespace GalviTia.Remoting
 				cplist.GenerateExecutable = false;
 				cplist.GenerateInMemory = true;
 				cplist.ReferencedAssemblies.Add("System.dll");
-				cplist.ReferencedAssemblies.Add("System.XML.dll");
+				cplist.ReferencedAssemblies.Add("System.Xml.dll");
 				cplist.ReferencedAssemblies.Add("System.Web.Services.dll");
 				cplist.ReferencedAssemblies.Add("System.Data.dll");
 				

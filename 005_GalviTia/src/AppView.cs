@@ -11,6 +11,9 @@ namespace GalviTia
 	{
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.Timer uptimer;
+		private System.Windows.Forms.NotifyIcon notifyIcon;
+		private System.Windows.Forms.ContextMenu contextMenu;
+		private System.Windows.Forms.MenuItem menu_exit;
 
 		//监听端口
 		private int port=0;
@@ -32,12 +35,33 @@ namespace GalviTia
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AppView));
 			this.uptimer = new System.Windows.Forms.Timer(this.components);
+			this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
+			this.contextMenu = new System.Windows.Forms.ContextMenu();
+			this.menu_exit = new System.Windows.Forms.MenuItem();
 			this.SuspendLayout();
 			// 
 			// uptimer
 			// 
 			this.uptimer.Interval = 180000;
 			this.uptimer.Tick += new System.EventHandler(this.uptimer_Tick);
+			// 
+			// notifyIcon
+			// 
+			this.notifyIcon.ContextMenu = this.contextMenu;
+			this.notifyIcon.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+			this.notifyIcon.Text = "GalviTia";
+			this.notifyIcon.Visible = true;
+			// 
+			// contextMenu
+			// 
+			this.contextMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.menu_exit});
+			// 
+			// menu_exit
+			// 
+			this.menu_exit.Index = 0;
+			this.menu_exit.Text = "退出";
+			this.menu_exit.Click += new System.EventHandler(this.menu_exit_Click);
 			// 
 			// AppView
 			// 
