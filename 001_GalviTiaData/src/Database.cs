@@ -9,6 +9,7 @@ namespace GalviTia.Data {
         private string _connectionString = string.Empty;
         private SQLiteConnection _connection = new SQLiteConnection();
         private SQLiteCommand _command = new SQLiteCommand();
+        private SQLiteDataReader _reader;
 
         public Database() {
             string dp = Path.Combine("data", "word.sdb");
@@ -36,6 +37,7 @@ namespace GalviTia.Data {
             }
             try {
                 reader = _command.ExecuteReader(CommandBehavior.CloseConnection);
+                _reader = reader;
             } catch(Exception e) {
                 errorMsg = CreateExceptionMessage(e);
             }
@@ -78,6 +80,10 @@ namespace GalviTia.Data {
         }
 
         public void CloseConnection() {
+            //未读完的 reader 会一直锁住数据库
+            if(_reader != null) {
+                _reader.Close();
+            }
             _connection.Close();
         }
 
