@@ -34,12 +34,15 @@ namespace GalviTia.Data {
                 if(!File.Exists(file)) {
                     file = Path.Combine(path, "ot.xml");
                 }
-                if(File.Exists(file)) {
+                try {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(file);
                     foreach(XmlElement e in doc.DocumentElement.SelectNodes("string")) {
                         table[e.GetAttribute("key")] = e.InnerText;
                     }
+                }
+                catch {
+                    //没有文件，或下载失败留下的空文件
                 }
                 strings = table;
             }
