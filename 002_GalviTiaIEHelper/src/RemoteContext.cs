@@ -19,6 +19,7 @@ namespace GalviTia.IEHelper
         {
             try
             {
+                Client.Register(string.Format("tcp://localhost:{0}", Port));
                 Process[] procs = Process.GetProcessesByName("rewd");
                 if (procs.Length == 0)
                 {
@@ -26,7 +27,6 @@ namespace GalviTia.IEHelper
                     proc.StartInfo.FileName = DocHelper.BasePath + @"/" + "rewd.exe";
                     proc.Start();
                 }
-                Client.Register(string.Format("tcp://localhost:{0}", Port));
             }
             catch
             {
