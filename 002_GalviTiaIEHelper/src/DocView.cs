@@ -161,7 +161,7 @@ namespace GalviTia.IEHelper
 
 
 
-            RegistryKey ourKey = registryKey.OpenSubKey(guid);
+            RegistryKey ourKey = registryKey.OpenSubKey(guid, true);
 
 
 
