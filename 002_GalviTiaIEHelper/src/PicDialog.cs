@@ -226,7 +226,10 @@ namespace GalviTia.IEHelper
 
                     Bitmap bp = new Bitmap(myfile.value);
                                         
-                    bp.Save(pat + fileName, System.Drawing.Imaging.ImageFormat.Gif);
+                    using (FileStream gif = File.Create(pat + fileName))
+                    {
+                        bp.Save(gif, System.Drawing.Imaging.ImageFormat.Gif);
+                    }
                     FillPic();
                 }
                 catch (Exception ex)
