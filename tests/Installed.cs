@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using GalviTia.Data;
+using GalviTia.IEHelper;
 using GalviTia.Remoting;
 using Microsoft.Win32;
 using Xunit;
@@ -42,10 +43,19 @@ public class Installed : IDisposable
             Run("sh", "-c \"rm -rf '" + Application.StartupPath + "/data' && ln -s '" + Bin + "data' '" + Application.StartupPath + "/data'\"");
         foreach (string key in new[] { "weburl", "forthurl", "supeurl", "foreignurl", "orderurl", "updateurl" })
             new Settings().Set("ot_" + key, Url);
+        RestartRewd();
+        // The browser helper, registered as regasm does, and its RemoteContext, which registers the
+        // Remoting client for this process.
+        IEHost.Register(Bin + "GalviTia.IEHelper.dll");
+        Assert.Equal(Port, RemoteContext.Port);
+        RemoteContext.Current.GetHashCode();
+    }
+
+    public void RestartRewd()
+    {
         StopRewd();
         Start("mono", Bin + "rewd.exe");
         Assert.True(WaitFor(Listening));
-        Client.Register("tcp://localhost:" + Port);
     }
 
     public static object Call(string method, params object[] args)
