@@ -30,7 +30,7 @@ public class RewdTests
     [Fact]
     public void RewdServesLanguageStringsDownloadedFromTheSite()
     {
-        Assert.Equal(File.ReadAllText(installed.Site + "/lang/ot.xml"), File.ReadAllText(Installed.Bin + "lang/ot.xml"));
+        Assert.True(Installed.WaitFor(() => File.ReadAllText(installed.Site + "/lang/ot.xml") == File.ReadAllText(Installed.Bin + "lang/ot.xml")));
         Assert.Equal("发现新版本 {0}，现在更新吗？", Installed.Call("Language", "updatemsg"));
         Assert.Equal("nosuchkey", Installed.Call("Language", "nosuchkey"));
     }

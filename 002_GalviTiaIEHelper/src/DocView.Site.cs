@@ -1,4 +1,3 @@
-using System;
 using SHDocVw;
 
 namespace GalviTia.IEHelper

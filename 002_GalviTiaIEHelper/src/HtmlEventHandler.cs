@@ -6,7 +6,7 @@ namespace GalviTia.IEHelper
     /// <summary>
     /// 作为 HTML 元素的事件处理对象，浏览器调用 DispId(0) 方法时引发 HTMLEventHandler
     /// </summary>
-    [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
     public class HtmlEventHandler
     {
         private HTMLDocument document;

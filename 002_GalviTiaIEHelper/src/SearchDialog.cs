@@ -73,7 +73,7 @@ namespace GalviTia.IEHelper
             }
         }
 
-        /// <param name="refs">RefWords 的结果：词的网址，相关词 "词|网址"</param>
+        /// <param name="refs">RefWords 的结果：词的网址，相关词 "词|网址"；rewd 没有应答时为 null</param>
         /// <param name="order">GetOrder 的结果，没有时为 null</param>
         private void ShowWords(object[] refs, object[] order)
         {
@@ -95,6 +95,11 @@ namespace GalviTia.IEHelper
         private string Links(object[] result)
         {
             string html = "";
+            if (result == null)
+            {
+                // rewd 没有应答
+                return html;
+            }
             foreach (string line in (string[])result[1])
             {
                 string[] ws = line.Split('|');

@@ -124,8 +124,8 @@ namespace mshtml
     {
     }
 
-    /// <summary>The browser's side of a page: its cookies and how it calls an event handler.</summary>
-    public interface IBrowserSite
+    /// <summary>The browser's side of a page: its cookies.</summary>
+    interface IBrowserSite
     {
         string Cookie { get; set; }
     }
@@ -145,7 +145,7 @@ namespace mshtml
             HtmlNode.ElementsFlags.Remove("form");
         }
 
-        public HTMLDocumentClass(IBrowserSite site, string page, string url)
+        internal HTMLDocumentClass(IBrowserSite site, string page, string url)
         {
             this.site = site;
             this.url = url;
@@ -379,13 +379,13 @@ namespace mshtml
         }
     }
 
-    public class Window : IHTMLWindow2
+    class Window : IHTMLWindow2
     {
         public object onscroll { get; set; }
         public IHTMLEventObj @event { get; internal set; }
     }
 
-    public class EventObj : IHTMLEventObj
+    class EventObj : IHTMLEventObj
     {
         public int clientX { get; set; }
         public int clientY { get; set; }
