@@ -107,6 +107,28 @@ public class RewdTests
     }
 
     [Fact]
+    public void WordLineKeepsOnlyNewWordsOfAHeadWordAndSearchWordDropsAWordSearchedSixTimes()
+    {
+        WordLine first = new WordLine();
+        string line = "fig|fig jam";
+        Assert.True(first.Filter(ref line));
+        first.Commit();
+        WordLine second = new WordLine();
+        line = "fig|fig jam|fig tree";
+        Assert.True(second.Filter(ref line));
+        Assert.Equal("fig|fig tree", line);
+        second.Commit();
+        line = "fig|fig tree";
+        Assert.False(new WordLine().Filter(ref line));
+        Assert.Equal("fig jam|fig tree", Installed.Sql("select words from wordline where headword=@p0", "fig"));
+
+        string word = "date";
+        for (int i = 0; i < 6; i++)
+            Assert.True(new SearchWord().Filter(ref word));
+        Assert.False(new SearchWord().Filter(ref word));
+    }
+
+    [Fact]
     public void SendMessageIsRaisedAsAppMessage()
     {
         object got = null;
