@@ -6,12 +6,13 @@ namespace GalviTia
 	public class Program
 	{
 		/// <summary>
-		/// 程序入口，启动隐藏窗体
+		/// 程序入口：窗体不显示，托盘菜单退出时结束消息循环
 		/// </summary>
 		[STAThread]
 		static void Main()
 		{
-			Application.Run(new AppView());
+			new AppView();
+			Application.Run();
 		}
 	}
 }
