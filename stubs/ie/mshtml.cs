@@ -54,7 +54,6 @@ namespace mshtml
 
     public interface IHTMLScriptElement
     {
-        string src { get; }
         string text { get; set; }
     }
 
@@ -66,7 +65,6 @@ namespace mshtml
 
     public interface IHTMLElementCollection : IEnumerable
     {
-        int length { get; }
         object item(object name, object index);
     }
 
@@ -315,8 +313,6 @@ namespace mshtml
         {
             this.items = items;
         }
-
-        public int length { get { return items.Count; } }
 
         public object item(object name, object index)
         {
