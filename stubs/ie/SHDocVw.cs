@@ -77,7 +77,8 @@ namespace SHDocVw
             List<object> handlers = new List<object>();
             for (HtmlAgilityPack.HtmlNode node = element.node; node != null; node = node.ParentNode)
                 handlers.Add(document.Wrap(node).On(type));
-            handlers.Add(typeof(HTMLDocumentClass).GetProperty("on" + type) == null ? null : typeof(HTMLDocumentClass).GetProperty("on" + type).GetValue(document));
+            PropertyInfo onDocument = typeof(HTMLDocumentClass).GetProperty("on" + type);
+            handlers.Add(onDocument == null ? null : onDocument.GetValue(document));
             document.window.@event = new EventObj { clientX = x, clientY = y, keyCode = keyCode, srcElement = target };
             foreach (object handler in handlers)
                 Call(handler);
