@@ -51,10 +51,14 @@ public class Installed : IDisposable
         RemoteContext.Current.GetHashCode();
     }
 
-    public void RestartRewd()
+    // lang, when given, is the LANG that rewd starts under (its culture key).
+    public void RestartRewd(string lang = null)
     {
         StopRewd();
-        Start("mono", Bin + "rewd.exe");
+        ProcessStartInfo rewd = new ProcessStartInfo("mono", Bin + "rewd.exe") { UseShellExecute = false };
+        if (lang != null)
+            rewd.EnvironmentVariables["LANG"] = lang;
+        Process.Start(rewd);
         Assert.True(WaitFor(Listening));
     }
 

@@ -36,6 +36,25 @@ public class RewdTests
     }
 
     [Fact]
+    public void RewdAnswersFromOtXmlWhenItsOwnLanguageFileIsEmpty()
+    {
+        string own = Installed.Bin + "lang/de.xml";
+        File.WriteAllText(own, "");
+        // rewd's download of ot.xml must not be cut off by the restart
+        Assert.True(Installed.WaitFor(() => File.ReadAllText(installed.Site + "/lang/ot.xml") == File.ReadAllText(Installed.Bin + "lang/ot.xml")));
+        try
+        {
+            installed.RestartRewd("de_DE.UTF-8");
+            Assert.Equal("搜索助手", Installed.Call("Language", "searchtitle"));
+        }
+        finally
+        {
+            File.Delete(own);
+            installed.RestartRewd();
+        }
+    }
+
+    [Fact]
     public void RewdLinksRelatedWordsFromTheSiteAndCachesThem()
     {
         object[] words = (object[])Installed.Call("RefWords", "apple", false);

@@ -30,19 +30,18 @@ namespace GalviTia.Data {
             if(table == null) {
                 table = new Hashtable();
                 string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lang");
-                string file = Path.Combine(path, OSCultureKey + ".xml");
-                if(!File.Exists(file)) {
-                    file = Path.Combine(path, "ot.xml");
-                }
-                try {
-                    XmlDocument doc = new XmlDocument();
-                    doc.Load(file);
-                    foreach(XmlElement e in doc.DocumentElement.SelectNodes("string")) {
-                        table[e.GetAttribute("key")] = e.InnerText;
+                foreach(string name in new string[] { OSCultureKey, "ot" }) {
+                    try {
+                        XmlDocument doc = new XmlDocument();
+                        doc.Load(Path.Combine(path, name + ".xml"));
+                        foreach(XmlElement e in doc.DocumentElement.SelectNodes("string")) {
+                            table[e.GetAttribute("key")] = e.InnerText;
+                        }
+                        break;
                     }
-                }
-                catch {
-                    //没有文件，或下载失败留下的空文件
+                    catch {
+                        //没有文件，或下载失败留下的空文件，读下一个
+                    }
                 }
                 strings = table;
             }
