@@ -144,8 +144,9 @@ public class HelperTests
         string picture = Path.GetTempFileName() + ".png";
         new Bitmap(20, 10).Save(picture);
         string help = Installed.Bin + "images/help/";
-        foreach (string old in Directory.GetFiles(help, "Step*"))
-            File.Delete(old);
+        string blank = Installed.Root + "002_GalviTiaIEHelper/images/help/step1.gif";
+        File.Copy(blank, help + "step2.gif", true);
+        File.Copy(picture, help + "step1.gif", true);
         browser.Navigate(SearchPage);
         string folder = Environment.CurrentDirectory;
         Environment.CurrentDirectory = "/";
@@ -160,8 +161,8 @@ public class HelperTests
         {
             Environment.CurrentDirectory = folder;
         }
-        Assert.Equal(20, new Bitmap(help + "Step2.GIF").Width);
-        Assert.Equal(File.ReadAllBytes(Installed.Root + "002_GalviTiaIEHelper/images/help/step1.gif"), File.ReadAllBytes(help + "Step1.GIF"));
+        Assert.Equal(20, new Bitmap(help + "step2.gif").Width);
+        Assert.Equal(File.ReadAllBytes(blank), File.ReadAllBytes(help + "step1.gif"));
     }
 
     [Fact]

@@ -170,7 +170,7 @@ namespace GalviTia.IEHelper
             try
             {              
                 inFileStream = assem.GetManifestResourceStream("GalviTia.Plugins.IEHelper.Images." + name);
-                outFile = File.Create(root + name);                
+                outFile = File.Create(root + name.ToLower());                
                 byte[] buffer = new byte[inFileStream.Length];
                 inFileStream.Read(buffer, 0, buffer.Length);
                 outFile.Write(buffer, 0, buffer.Length);
@@ -218,7 +218,7 @@ namespace GalviTia.IEHelper
                     string pat = DocHelper.BasePath.Substring(8);
                     pat = pat.Replace(":/", ":\\\\");
                     pat = pat.Replace("/", "\\");
-                    string fileName = @"\images\help\Step" + i + ".GIF";
+                    string fileName = @"\images\help\step" + i + ".gif";
                     if (File.Exists(pat + fileName))
                     {
                         File.Delete(pat + fileName);
