@@ -179,18 +179,27 @@ public class RewdTests
         Assert.Equal(File.ReadAllBytes(installed.Site + "/files/setup.exe"), File.ReadAllBytes(folder + "setup.exe"));
     }
 
+    // As Main goes: the window is never shown, and the message loop runs until 退出. A tray icon
+    // still shown when the loop ends hangs or kills the program at its end under Mono.
     [Fact]
     public void ExitMenuEndsTheProgram()
     {
         AppView view = new AppView();
-        view.Show();
-        Click(view, "menu_exit");
-        Assert.True(view.IsDisposed);
+        EventHandler exit = (sender, e) => Click(view, "menu_exit");
+        Application.Idle += exit;
+        Application.Run();
+        Application.Idle -= exit;
+        Assert.False(((NotifyIcon)Field(view, "notifyIcon")).Visible);
+    }
+
+    static object Field(Form form, string name)
+    {
+        return form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
     }
 
     static void Click(Form form, string name)
     {
-        object control = form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        object control = Field(form, name);
         control.GetType().GetMethod("PerformClick").Invoke(control, null);
     }
 }

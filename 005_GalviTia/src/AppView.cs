@@ -146,6 +146,7 @@ namespace GalviTia
 		/// <param name="e"></param>
 		private void menu_exit_Click(object sender, System.EventArgs e)
 		{
+			notifyIcon.Visible=false;
 			System.Windows.Forms.Application.Exit();
 		}
 
