@@ -95,7 +95,7 @@ public class Installed : IDisposable
         }
     }
 
-    void StopRewd()
+    public void StopRewd()
     {
         Run("pkill", "-f " + Bin + ".?rewd.exe");
         WaitFor(() => Run("pgrep", "-f " + Bin + ".?rewd.exe") != 0);
@@ -117,7 +117,7 @@ public class Installed : IDisposable
         return false;
     }
 
-    static int FreePort()
+    public static int FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -126,7 +126,7 @@ public class Installed : IDisposable
         return port;
     }
 
-    static Process Start(string file, string args)
+    public static Process Start(string file, string args)
     {
         return Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
     }
