@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -68,6 +69,23 @@ public class RewdTests
         File.AppendAllText(installed.Site + "/data/lines.txt", "orchard|pear\n");
         Assert.Equal(orchard, ((object[])Installed.Call("RefWords", "orchard", false))[1]);
         Assert.Equal(new[] { "orchard|/word/orchard" }, ((object[])Installed.Call("RefWords", "pear", false))[1]);
+    }
+
+    [Fact]
+    public void WebServiceProxyAnswersOnceItsSiteIsUp()
+    {
+        int port = Installed.FreePort();
+        WebServiceProxy proxy = WebServiceProxy.ServiceInstance("http://127.0.0.1:" + port);
+        Assert.Empty((string[])proxy.Invoke("RefWords", new object[] { "ot", "apple", 5, false }));
+        Process site = Installed.Start("mono", installed.Site + "/bin/wordsite.dll " + port);
+        try
+        {
+            Assert.True(Installed.WaitFor(() => WebServiceProxy.ServiceInstance("http://127.0.0.1:" + port).Invoke("RefWords", new object[] { "ot", "apple", 5, false }) is string[] words && words.Length == 4));
+        }
+        finally
+        {
+            site.Kill();
+        }
     }
 
     [Fact]

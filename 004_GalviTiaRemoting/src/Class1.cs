@@ -32,7 +32,8 @@ namespace GalviTia.Remoting
 			if(!services.ContainsKey(url.ToLower()))
 			{
 				WebServiceProxy service = new WebServiceProxy(url);
-				services[url.ToLower()] = service;
+				//取不到服务描述时不缓存，下次再取
+				if(service._method != null)services[url.ToLower()] = service;
 				return service;
 			}
 			else
@@ -51,6 +52,8 @@ namespace GalviTia.Remoting
 				WebClient client = new WebClient();
 				Stream stream = client.OpenRead(url + "/ro.asmx?WSDL");
 				ServiceDescription description = ServiceDescription.Read(stream);
+				stream.Close();
+				client.Dispose();
 				
 				ServiceDescriptionImporter importer = new ServiceDescriptionImporter();
 				importer.ProtocolName = "Soap";
@@ -103,7 +106,8 @@ namespace GalviTia.Remoting
 			}
 			catch(Exception ex)
 			{
-				throw new Exception(ex.InnerException.Message,new Exception(ex.InnerException.StackTrace));
+				Exception inner = ex.InnerException ?? ex;
+				throw new Exception(inner.Message,new Exception(inner.StackTrace));
 			}
 		}
 		
@@ -137,6 +141,7 @@ namespace GalviTia.Remoting
 		{
 			try
 			{
+				if(Array.IndexOf(Server.TypeKeys, typeKey) < 0)throw new RemotingException("不能远程执行的类型: " + typeKey);
 				object instance = Activator.CreateInstance(Type.GetType(typeKey));
 				if(instance == null)return null;
 				else return instance.GetType().InvokeMember(method, BindingFlags.Public | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.InvokeMethod, null, instance, args);
@@ -152,12 +157,26 @@ namespace GalviTia.Remoting
 	public class Server
 	{
 		static bool registed = false;
-		public static void Register(int port)
+		
+		/// <summary>
+		/// 可以远程执行的类型唯一标示
+		/// </summary>
+		internal static string[] TypeKeys = new string[0];
+		
+		/// <param name="port">本机端口，只接受本机的连接</param>
+		/// <param name="typeKeys">可以远程执行的类型唯一标示</param>
+		public static void Register(int port, params string[] typeKeys)
 		{
 			if(!registed)
 			{
+				TypeKeys = typeKeys;
 				if(ChannelServices.RegisteredChannels.Length == 0)
-					ChannelServices.RegisterChannel(new TcpChannel(port), false);
+				{
+					Hashtable props = new Hashtable();
+					props["port"] = port;
+					props["bindTo"] = "127.0.0.1";
+					ChannelServices.RegisterChannel(new TcpChannel(props, null, null), false);
+				}
 			
 				RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteObject), "Ro.rem", WellKnownObjectMode.Singleton);
 				registed = true;

@@ -89,7 +89,7 @@ namespace GalviTia
 			{
 				//隐藏窗体
 				this.Hide();
-				Server.Register(this.Port);
+				Server.Register(this.Port, "GalviTia.Data.Diplomat,GalviTia.Data");
 				AppMessage smg=AppMessage.Current;
 				smg.Messaging+=new MessageEvent(msg_Messaging);
 				DownLang();
