@@ -69,6 +69,7 @@ public class RewdTests
         File.AppendAllText(installed.Site + "/data/lines.txt", "orchard|pear\n");
         Assert.Equal(orchard, ((object[])Installed.Call("RefWords", "orchard", false))[1]);
         Assert.Equal(new[] { "orchard|/word/orchard" }, ((object[])Installed.Call("RefWords", "pear", false))[1]);
+        Assert.Equal("computed", AppData.Get("computed", () => "computed"));
     }
 
     [Fact]
@@ -99,6 +100,8 @@ public class RewdTests
         Assert.Equal(4L, Installed.Sql("select count(*) from foreignwords"));
         Assert.Equal(1L, Installed.Sql("select count(*) from foreignwords where word=@p0", "green"));
         Assert.Equal("kiwi fruit|vine|green", Installed.Sql("select words from foreignLine where headword=@p0", "kiwi"));
+        Installed.Call("DocAnalyze", "<h1>Fig</h1><div id='words'><a>Wild Fig</a><a>Fig Jam</a></div>");
+        Assert.Equal("wild fig|fig jam", Installed.Sql("select words from foreignLine where headword=@p0", "fig"));
     }
 
     [Fact]
@@ -158,11 +161,22 @@ public class RewdTests
         line = "fig|fig tree";
         Assert.False(new WordLine().Filter(ref line));
         Assert.Equal("fig jam|fig tree", Installed.Sql("select words from wordline where headword=@p0", "fig"));
+        WordLine batch = new WordLine();
+        line = "plum|wild plum|plum tart";
+        Assert.True(batch.Filter(ref line));
+        line = "plum|plum tart|plum jam";
+        Assert.True(batch.Filter(ref line));
+        Assert.Equal("plum|plum jam", line);
+        batch.Commit();
+        Assert.Equal("wild plum|plum tart|plum jam", Installed.Sql("select group_concat(words) from wordline where headword=@p0", "plum"));
 
         string word = "date";
         for (int i = 0; i < 6; i++)
             Assert.True(new SearchWord().Filter(ref word));
         Assert.False(new SearchWord().Filter(ref word));
+        Installed.Sql("insert into searchwords(word,crdate,count) values(@p0,@p1,6)", "elder", DateTime.Now.AddDays(-7));
+        word = "elder";
+        Assert.True(new SearchWord().Filter(ref word));
     }
 
     [Fact]

@@ -40,28 +40,32 @@ namespace GalviTia.Data {
                 item.LastTime = DateTime.Now;
                 return item.Value;
             }
-            object value = instance;
+            object value = instance();
             Set(key, value, 12);
             return value;
         }
 
         public static void Set(string key, object value, int minute) {
             DataItem item = new DataItem(value, minute);
-            data[key.ToLower()] = item;
+            lock(data) {
+                data[key.ToLower()] = item;
+            }
         }
 
         private static void call_back(object state) {
             timer.Change(-1, -1);
             ArrayList lines = new ArrayList();
             DataItem item;
-            foreach(string key in data.Keys) {
-                item = data[key] as DataItem;
-                if(item.LastTime.AddMinutes(item.Minute) < DateTime.Now) {
-                    lines.Add(key);
+            lock(data) {
+                foreach(string key in data.Keys) {
+                    item = data[key] as DataItem;
+                    if(item.LastTime.AddMinutes(item.Minute) < DateTime.Now) {
+                        lines.Add(key);
+                    }
                 }
-            }
-            foreach(string key in lines) {
-                data.Remove(key);
+                foreach(string key in lines) {
+                    data.Remove(key);
+                }
             }
             timer.Change(300000, 300000);
         }

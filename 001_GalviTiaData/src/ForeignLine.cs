@@ -42,7 +42,8 @@ namespace GalviTia.Data {
         public bool Filter(string[] foreignWords, out string[] words) {
             Details de = Read(foreignWords[0]);
             if(de.IsNew) {
-                de.Words = string.Join("|", foreignWords).Replace(de.HeadWord + "|", "");
+                de.Words = string.Join("|", foreignWords);
+                de.Words = de.Words.Substring(de.Words.IndexOf('|') + 1);
                 words = foreignWords;
                 Create(de);
             }

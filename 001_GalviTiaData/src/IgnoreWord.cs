@@ -8,17 +8,22 @@ namespace GalviTia.Data {
     public class IgnoreWord : Database, IWordfilterRule {
         public void IgnoreWordStream(string path) {
             StreamWriter w = new StreamWriter(path);
-            string sql = "select * FROM IgnoreWords";
-            SQLiteDataReader reader;
-            ExecuteQuery(sql, new SQLiteParameter[] { }, out reader);
-            while(reader.Read()) {
-                try {
-                    w.WriteLine(reader["word"].ToString());
-                }
-                catch {
+            try {
+                string sql = "select * FROM IgnoreWords";
+                SQLiteDataReader reader;
+                ExecuteQuery(sql, new SQLiteParameter[] { }, out reader);
+                while(reader.Read()) {
+                    try {
+                        w.WriteLine(reader["word"].ToString());
+                    }
+                    catch {
+                    }
                 }
             }
-            w.Close();
+            finally {
+                w.Close();
+                CloseConnection();
+            }
         }
 
         private bool Check(string word) {
@@ -35,6 +40,7 @@ namespace GalviTia.Data {
                     catch {
                     }
                 }
+                CloseConnection();
                 AppData.Set("IgnoreWord", al, 24 * 30);
             }
             foreach(string s in al) {

@@ -57,7 +57,7 @@ namespace GalviTia.Data {
         }
 
         private void DateCheck() {
-            string sql = "delete FROM searchwords WHERE crdate> datetime('@crdate','-6 day')";
+            string sql = "delete FROM searchwords WHERE crdate< datetime(@crdate,'-6 day')";
             SQLiteParameter[] ps = new SQLiteParameter[] {
                 new SQLiteParameter("@crdate", DateTime.Now)
             };

@@ -43,8 +43,8 @@ namespace GalviTia.Data {
         public bool Filter(ref string line) {
             string[] ls = line.Split('|');
             Details de = Read(ls[0]);
-            if(de.IsNew) {
-                de.Words = line.Replace(de.HeadWord + "|", "");
+            if(de.IsNew && !lines.Contains(de)) {
+                de.Words = line.Substring(line.IndexOf('|') + 1);
             } else {
                 List<string> words = new List<string>();
                 for(int i = 1; i < ls.Length; i++) {
@@ -58,7 +58,9 @@ namespace GalviTia.Data {
                 de.Words += line;
                 line = de.HeadWord + line;
             }
-            lines.Add(de);
+            if(!lines.Contains(de)) {
+                lines.Add(de);
+            }
             return true;
         }
 
@@ -95,6 +97,12 @@ namespace GalviTia.Data {
         /// 获得
         /// </summary>
         private Details Read(string word) {
+            //同一批里已有的词头还没提交，接着用它
+            foreach(Details pending in lines) {
+                if(pending.HeadWord == word) {
+                    return pending;
+                }
+            }
             string sql = "select * from wordline where headword=@headword";
             SQLiteParameter[] ps = new SQLiteParameter[] { 
                 new SQLiteParameter("@headword", word)
