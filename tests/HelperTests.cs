@@ -14,11 +14,12 @@ public class HelperTests
 {
     readonly Installed installed;
     readonly WebBrowser browser = new WebBrowser();
+    readonly DocView view;
 
     public HelperTests(Installed installed)
     {
         this.installed = installed;
-        Assert.Single(IEHost.LoadHelpers(browser));
+        view = (DocView)Assert.Single(IEHost.LoadHelpers(browser));
     }
 
     // A page with one form of more than 6000 characters holding the given fields.
@@ -48,6 +49,7 @@ public class HelperTests
         DocView.UnregisterBHO(typeof(DocView));
         Assert.Null(Registry.LocalMachine.OpenSubKey(key));
         IEHost.Register(Installed.Bin + "GalviTia.IEHelper.dll");
+        IEHost.Register(Installed.Bin + "GalviTia.IEHelper.dll");
         Assert.NotNull(Registry.LocalMachine.OpenSubKey(key));
     }
 
@@ -65,6 +67,16 @@ public class HelperTests
         Assert.Contains("href='#'", Dialog.innerHTML);
         browser.Navigate(SearchPage);
         Assert.Contains("helpbox", Dialog.innerHTML);
+        installed.StopRewd();
+        try
+        {
+            Assert.Equal(new object[] { "apple", new string[0] }, view.Remote.RefWords("apple", false));
+            Assert.Equal(new object[] { "", new string[0] }, view.Remote.GetOrder("apple"));
+        }
+        finally
+        {
+            installed.RestartRewd();
+        }
     }
 
     [Theory]
@@ -114,6 +126,14 @@ public class HelperTests
         Assert.Equal("alpha(opacity=75)", Dialog.style.filter);
         Run("click searchdialog/0/1");
         Assert.Null(Dialog);
+        browser.Navigate(SearchPage);
+        Run("scroll 300");
+        Assert.Equal("762px", Dialog.style.top);
+        HtmlDialog closed = new HtmlDialog(view);
+        closed.Render();
+        closed.Show();
+        closed.Close();
+        closed.Dispose();
     }
 
     [Fact]

@@ -106,6 +106,7 @@ namespace GalviTia.IEHelper
                 {
                     Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"CLSID\{D37E4F96-0359-4114-AE31-2CF11C9402C0}\InprocServer32");
                     string helperPath = key.GetValue("CodeBase").ToString();
+                    key.Close();
                     // Keeps the CodeBase value up to, but not including, its last "/".
                     basePath = helperPath.Substring(0, helperPath.LastIndexOf("/")).Substring(0, helperPath.LastIndexOf("/"));
                 }

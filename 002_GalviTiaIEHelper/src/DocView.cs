@@ -105,7 +105,10 @@ namespace GalviTia.IEHelper
                             if ((i as IHTMLElement).offsetWidth > 300)
                             {
                                 if (myInput != null)//存在多个时不支持，直接退出
+                                {
+                                    myInput = null;
                                     break;
+                                }
                                 if (string.IsNullOrEmpty(i.id)) i.id = i.name;
                                 myInput = i;
                             }
@@ -171,15 +174,18 @@ namespace GalviTia.IEHelper
 
 
 
-            ourKey.SetValue("Alright", 1);
+            try
+            {
+                ourKey.SetValue("Alright", 1);
 
-            ourKey.SetValue("NoExplorer", 1);
+                ourKey.SetValue("NoExplorer", 1);
+            }
+            finally
+            {
+                registryKey.Close();
 
-
-
-            registryKey.Close();
-
-            ourKey.Close();
+                ourKey.Close();
+            }
         }
 
         [ComUnregisterFunction]
@@ -192,7 +198,10 @@ namespace GalviTia.IEHelper
 
             string guid = type.GUID.ToString("B");
             if (registryKey != null)
+            {
                 registryKey.DeleteSubKey(guid, false);
+                registryKey.Close();
+            }
         }
 
         public int GetSite(ref Guid guid, out IntPtr ppvSite)
@@ -208,22 +217,23 @@ namespace GalviTia.IEHelper
             string cookieValue = "";
             try
             {
-                string searchName = name + "=";
+                string searchName = "; " + name + "=";
+                string cookie = "; " + document.cookie;
 
                 if (document.cookie.Length > 0)
                 {
-                    int anchor1 = document.cookie.IndexOf(searchName);
+                    int anchor1 = cookie.IndexOf(searchName);
 
                     if (anchor1 != -1)
                     {
                         anchor1 += searchName.Length;
 
-                        int anchor2 = document.cookie.IndexOf(";", anchor1);
+                        int anchor2 = cookie.IndexOf(";", anchor1);
 
-                        if (anchor2 == -1) anchor2 = document.cookie.Length;
+                        if (anchor2 == -1) anchor2 = cookie.Length;
 
                         anchor2 -= anchor1;
-                        cookieValue = HttpUtility.UrlDecode(document.cookie.Substring(anchor1, anchor2));
+                        cookieValue = HttpUtility.UrlDecode(cookie.Substring(anchor1, anchor2));
                     }
                 }
             }
@@ -236,7 +246,7 @@ namespace GalviTia.IEHelper
         public void WriteCookie(string name, string value, int hours)
         {
             string expire = "";
-            DateTime dt = DateTime.Now;
+            DateTime dt = DateTime.UtcNow;
             dt = dt.AddHours(hours);
             expire = dt.ToString("r");
             expire = "; expires=" + expire;

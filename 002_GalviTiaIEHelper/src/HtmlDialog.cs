@@ -321,9 +321,22 @@ namespace GalviTia.IEHelper
         {
             if (dlgObj != null)
             {
-                ((IHTMLDOMNode)document.body).removeChild((IHTMLDOMNode)dlgObj);
+                if (appended)
+                {
+                    ((IHTMLDOMNode)document.body).removeChild((IHTMLDOMNode)dlgObj);
+                }
                 dlgObj = null;
             }
+            ReleaseEvents();
+        }
+        /// <summary>
+        /// Unhooks what Render hooked on DocView, which outlives the box.
+        /// </summary>
+        private void ReleaseEvents()
+        {
+            this.docView.MouseOver -= new HTMLEvent(doc_onmouseover);
+            this.docView.MouseUp -= new HTMLEvent(doc_onmouseup);
+            this.docView.Scroll -= new HTMLEvent(win_onscroll);
         }
         public virtual void Hide()
         {
@@ -346,13 +359,17 @@ namespace GalviTia.IEHelper
             dlgObj.style.display = "block";
         }
         /// <summary>
-        /// Clears the box's mousemove and mouseout handlers and drops the element references; it
-        /// does not remove the box from the page.
+        /// Clears the box's mousemove and mouseout handlers and its DocView events, and drops the
+        /// element references; it does not remove the box from the page.
         /// </summary>
         public virtual void Dispose()
         {
-            dlgObj.onmousemove = null;
-            dlgObj.onmouseout = null;
+            if (dlgObj != null)
+            {
+                dlgObj.onmousemove = null;
+                dlgObj.onmouseout = null;
+            }
+            ReleaseEvents();
             dlgTitle = null;
             dlgBody = null;
             dlgObj = null;

@@ -219,16 +219,17 @@ namespace GalviTia.IEHelper
                     pat = pat.Replace(":/", ":\\\\");
                     pat = pat.Replace("/", "\\");
                     string fileName = @"\images\help\step" + i + ".gif";
-                    if (File.Exists(pat + fileName))
+                    using (Bitmap bp = new Bitmap(myfile.value))
                     {
-                        File.Delete(pat + fileName);
-                    }
+                        if (File.Exists(pat + fileName))
+                        {
+                            File.Delete(pat + fileName);
+                        }
 
-                    Bitmap bp = new Bitmap(myfile.value);
-                                        
-                    using (FileStream gif = File.Create(pat + fileName))
-                    {
-                        bp.Save(gif, System.Drawing.Imaging.ImageFormat.Gif);
+                        using (FileStream gif = File.Create(pat + fileName))
+                        {
+                            bp.Save(gif, System.Drawing.Imaging.ImageFormat.Gif);
+                        }
                     }
                     FillPic();
                 }

@@ -45,6 +45,7 @@ namespace GalviTia.IEHelper
                         string keyName = @"SOFTWARE\GalviTia";
                         RegistryKey regKey = Registry.LocalMachine.OpenSubKey(keyName);
                         port = (int)regKey.GetValue("Port");
+                        regKey.Close();
                     }
                     catch
                     {
@@ -155,7 +156,8 @@ namespace GalviTia.IEHelper
             }
             catch
             {
-                return null;
+                //由调用者给出各自的默认值
+                throw;
             }
         }
     }

@@ -73,7 +73,7 @@ namespace GalviTia.IEHelper
             }
         }
 
-        /// <param name="refs">RefWords 的结果：词的网址，相关词 "词|网址"；rewd 没有应答时为 null</param>
+        /// <param name="refs">RefWords 的结果：词的网址，相关词 "词|网址"；rewd 执行出错时为 null</param>
         /// <param name="order">GetOrder 的结果，没有时为 null</param>
         private void ShowWords(object[] refs, object[] order)
         {
@@ -97,7 +97,7 @@ namespace GalviTia.IEHelper
             string html = "";
             if (result == null)
             {
-                // rewd 没有应答
+                // rewd 执行出错
                 return html;
             }
             foreach (string line in (string[])result[1])
