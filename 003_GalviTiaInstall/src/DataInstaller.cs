@@ -53,7 +53,7 @@ namespace GalviTia.Install
                         }
                     }
                 }
-                catch
+                finally
                 {
                     if (lineStream != null)
                     {
