@@ -129,6 +129,7 @@ namespace GalviTia
 						string key = "SOFTWARE\\GalviTia";
 						Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
 						port = (int)rk.GetValue("Port") ;
+						rk.Close();
 					}
 					catch
 					{
