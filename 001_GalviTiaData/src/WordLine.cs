@@ -43,7 +43,8 @@ namespace GalviTia.Data {
         public bool Filter(ref string line) {
             string[] ls = line.Split('|');
             Details de = Read(ls[0]);
-            if(de.IsNew && !lines.Contains(de)) {
+            bool pending = lines.Contains(de);
+            if(de.IsNew && !pending) {
                 de.Words = line.Substring(line.IndexOf('|') + 1);
             } else {
                 List<string> words = new List<string>();
@@ -58,7 +59,7 @@ namespace GalviTia.Data {
                 de.Words += line;
                 line = de.HeadWord + line;
             }
-            if(!lines.Contains(de)) {
+            if(!pending) {
                 lines.Add(de);
             }
             return true;
