@@ -164,7 +164,7 @@ public class HelperTests
         string picture = Path.GetTempFileName() + ".png";
         new Bitmap(20, 10).Save(picture);
         string help = Installed.Bin + "images/help/";
-        string blank = Installed.Root + "002_GalviTiaIEHelper/images/help/step1.gif";
+        string blank = Installed.Root + "GalviTia.IEHelper/images/help/step1.gif";
         File.Copy(blank, help + "step2.gif", true);
         File.Copy(picture, help + "step1.gif", true);
         browser.Navigate(SearchPage);

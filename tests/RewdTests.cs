@@ -25,7 +25,7 @@ public class RewdTests
         Assert.True(installed.InstallerStartedRewd);
         string file = Path.GetTempFileName();
         new IgnoreWord().IgnoreWordStream(file);
-        Assert.Equal(File.ReadAllLines(Installed.Root + "003_GalviTiaInstall/FilterWords.txt"), File.ReadAllLines(file));
+        Assert.Equal(File.ReadAllLines(Installed.Root + "GalviTia.Install/FilterWords.txt"), File.ReadAllLines(file));
     }
 
     [Fact]
