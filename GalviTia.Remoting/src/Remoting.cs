@@ -156,7 +156,7 @@ namespace GalviTia.Remoting
 	
 	public class Server
 	{
-		static bool registed = false;
+		static bool registered = false;
 		
 		/// <summary>
 		/// 可以远程执行的类型唯一标示
@@ -167,7 +167,7 @@ namespace GalviTia.Remoting
 		/// <param name="typeKeys">可以远程执行的类型唯一标示</param>
 		public static void Register(int port, params string[] typeKeys)
 		{
-			if(!registed)
+			if(!registered)
 			{
 				TypeKeys = typeKeys;
 				if(ChannelServices.RegisteredChannels.Length == 0)
@@ -179,7 +179,7 @@ namespace GalviTia.Remoting
 				}
 			
 				RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteObject), "Ro.rem", WellKnownObjectMode.Singleton);
-				registed = true;
+				registered = true;
 			}
 		}
 	}
