@@ -6,25 +6,25 @@ namespace GalviTia.Install
 
     public class Port
     {
-        public static Boolean IsAvaliable(Int32 port)
+        public static Boolean IsAvailable(Int32 port)
         {
             Socket tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
 
-            Boolean used = false;
+            Boolean available = false;
             try
             {
                 tcpSocket.Bind(new IPEndPoint(IPAddress.Any, port));
-                used = true;
+                available = true;
             }
             catch
             {
-                used = false;
+                available = false;
             }
             finally
             {
                 tcpSocket.Close();
             }
-            return used;
+            return available;
         }
 
         public static Int32 Next()
@@ -37,7 +37,7 @@ namespace GalviTia.Install
             Random r = new Random();
             Int32 i = r.Next(min, max);
 
-            while (!IsAvaliable(i))
+            while (!IsAvailable(i))
             {
                 i = r.Next(min, max);
             }
