@@ -13,7 +13,7 @@ namespace GalviTia.Data {
         }
 
         private static readonly Regex indexRegex = new Regex("<h1>(?<word>.*?)</h1>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
-        private static readonly Regex wordRegex = new Regex("<(?<tag>[\\w]+)\\s*id=(?<hhh>['\"\"]?)words\\2\\s*.*?>(?<words>.*?)</\\1>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+        private static readonly Regex wordRegex = new Regex("<(?<tag>[\\w]+)\\s*id=(?<quote>['\"\"]?)words\\2\\s*.*?>(?<words>.*?)</\\1>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
         private static readonly Regex aRegex = new Regex("<a[^>]*?>(?<word>.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
 
         public void AddWordsFromDoc(string doc) {

@@ -61,8 +61,7 @@ namespace GalviTia.Data {
             SQLiteParameter[] ps = new SQLiteParameter[] {
                 new SQLiteParameter("@crdate", DateTime.Now)
             };
-            string errmsg = ExecuteNonQuery(sql, ps);
-            errmsg.ToString();
+            ExecuteNonQuery(sql, ps);
         }
 
         private void Update(Details ds) {
