@@ -58,7 +58,7 @@ public class HelperTests
     {
         browser.Navigate(SearchPage);
         Assert.Contains("helpbox", Dialog.innerHTML);
-        Assert.Contains("chanageHelp", Dialog.innerHTML);
+        Assert.Contains("changeHelp", Dialog.innerHTML);
         Run("type q apple");
         Assert.Contains(">apple pie</a>", Dialog.innerHTML);
         Assert.DoesNotContain("helpbox", Dialog.innerHTML);

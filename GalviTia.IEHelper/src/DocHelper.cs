@@ -16,12 +16,12 @@ namespace GalviTia.IEHelper
         /// Cached help image paths shared by HelpStylePicfilter and GetChangeHelpImageScript; null
         /// means they are not loaded yet.
         /// </summary>
-        static string[] helpImageArrry;
+        static string[] helpImageArray;
         /// <summary>
         /// Cached script text; null means it is built on the next call, and it is empty when there
         /// are fewer than two images.
         /// </summary>
-        static string hepImageScript;        
+        static string helpImageScript;        
         static string basePath;
         /// <summary>
         /// imgFile is joined to BasePath with a "/", so "images/close.gif" becomes BasePath +
@@ -41,12 +41,12 @@ namespace GalviTia.IEHelper
         /// </summary>
         public static string HelpStylePicfilter()
         {
-            if (helpImageArrry == null)
+            if (helpImageArray == null)
             {
-                helpImageArrry = GetHelpImages();
+                helpImageArray = GetHelpImages();
             }
-            if (helpImageArrry.Length > 0)
-                return "progid:DXImageTransform.Microsoft.AlphaImageLoader(sizingMethod='scale',src='" + BasePath + helpImageArrry[0] + "')";
+            if (helpImageArray.Length > 0)
+                return "progid:DXImageTransform.Microsoft.AlphaImageLoader(sizingMethod='scale',src='" + BasePath + helpImageArray[0] + "')";
             else
                 return "";
         }
@@ -64,37 +64,37 @@ namespace GalviTia.IEHelper
         /// </summary>
         public static void ResetHelpImage()
         {
-            helpImageArrry = null;
-            hepImageScript = null;
+            helpImageArray = null;
+            helpImageScript = null;
         }
         public static string GetChangeHelpImageScript()
         {
-            if (hepImageScript == null)
+            if (helpImageScript == null)
             {
-                if (helpImageArrry == null)
+                if (helpImageArray == null)
                 {
-                    helpImageArrry = GetHelpImages();
+                    helpImageArray = GetHelpImages();
                 }
                 // With one image or none the script stays empty, because there is nothing to
                 // cycle.
-                StringBuilder sb = new StringBuilder(); ;
-                if (helpImageArrry.Length > 1)
+                StringBuilder sb = new StringBuilder();
+                if (helpImageArray.Length > 1)
                 {
 
 
                     // index starts at 1 because the first picture comes from HelpStylePicfilter.
                     // Each call shows imgs[index] and then advances, so with four images the order
                     // is 1, 2, 3, 0, 1.
-                    sb.Append("var index=1;var imgs = new Array('" + string.Join("','", helpImageArrry) + "');");
-                    sb.Append("function chanageHelp(){");
+                    sb.Append("var index=1;var imgs = new Array('" + string.Join("','", helpImageArray) + "');");
+                    sb.Append("function changeHelp(){");
                     // If no element with id helpbox exists, the call does nothing and index does
                     // not advance.
                     sb.Append("var o=document.getElementById('helpbox');if (o){o.style.filter=\"progid:DXImageTransform.Microsoft.AlphaImageLoader(sizingMethod='scale',src='" + BasePath + "\"+imgs[index]+\"')\";");
                     sb.Append("index++;if (index==imgs.length) index=0;}};");
                 }
-                hepImageScript = sb.ToString();
+                helpImageScript = sb.ToString();
             }
-            return hepImageScript;
+            return helpImageScript;
         }
         public static string BasePath
         {
@@ -108,7 +108,7 @@ namespace GalviTia.IEHelper
                     string helperPath = key.GetValue("CodeBase").ToString();
                     key.Close();
                     // Keeps the CodeBase value up to, but not including, its last "/".
-                    basePath = helperPath.Substring(0, helperPath.LastIndexOf("/")).Substring(0, helperPath.LastIndexOf("/"));
+                    basePath = helperPath.Substring(0, helperPath.LastIndexOf("/"));
                 }
                 return basePath;
             }

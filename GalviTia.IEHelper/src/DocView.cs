@@ -88,9 +88,9 @@ namespace GalviTia.IEHelper
             dialog.Render();
         }
 
-        private bool IsSerach(out HTMLInputElement[] inputs)
+        private bool IsSearch(out HTMLInputElement[] inputs)
         {
-            int index = 0;
+            int score = 0;
             // 计算all有多少talbe，表单内容，如果大于xxx个字符的就直接认为有表格
             List<HTMLInputElement> its = new List<HTMLInputElement>();
             foreach (HTMLFormElement f in document.forms)
@@ -115,7 +115,7 @@ namespace GalviTia.IEHelper
                         }
                         else if (i.type.ToLower() == "submit")
                         {
-                            index++;
+                            score++;
                         }
                         else if (i.type.ToLower() == "password")//含有password的form不能要，强制退出
                         {
@@ -127,23 +127,23 @@ namespace GalviTia.IEHelper
                     if (myInput != null)//条件是只有一个文本框
                     {
                         its.Add(myInput);
-                        index += 50;
+                        score += 50;
                     }
                     foreach (HTMLButtonElement i in f.getElementsByTagName("BUTTON"))
                     {
                         if (i.type.ToLower() == "submit")
                         {
-                            index++;
+                            score++;
                         }
                     }
                     foreach (IHTMLTextAreaElement i in f.getElementsByTagName("textarea"))//多行文本的form暂不处理
                     {
-                        index -= 50;
+                        score -= 50;
                     }
                 }
             }
             inputs = its.ToArray();
-            return index > 50;
+            return score > 50;
         }
 
         [ComRegisterFunction]
@@ -268,7 +268,7 @@ namespace GalviTia.IEHelper
                     if (IsDalvador()) return;
 
                     HTMLInputElement[] inputs;
-                    if (!Remote.Privacyed() && IsSerach(out inputs))
+                    if (!Remote.Privacyed() && IsSearch(out inputs))
                     {
                         InitDialog(inputs);//显示对话框                                                                
                         HtmlEventHandler h1 = new HtmlEventHandler(document);

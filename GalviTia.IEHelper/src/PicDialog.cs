@@ -12,7 +12,7 @@ namespace GalviTia.IEHelper
         private IHTMLElement div;
         public PicDialog(DocView doc) : base(doc)
         {            
-            Title = Title = docView.Remote.Language("setimage");
+            Title = docView.Remote.Language("setimage");
         }
         protected override void RenderBox(IHTMLElement box)
         {

@@ -152,7 +152,7 @@ namespace GalviTia.IEHelper
         {
             try
             {
-                return (object)Client.Invoke("GalviTia.Data.Diplomat,GalviTia.Data", method, args);
+                return Client.Invoke("GalviTia.Data.Diplomat,GalviTia.Data", method, args);
             }
             catch
             {

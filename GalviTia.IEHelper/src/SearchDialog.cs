@@ -68,7 +68,7 @@ namespace GalviTia.IEHelper
             if (script != "")
             {
                 IHTMLScriptElement changer = (IHTMLScriptElement)document.createElement("script");
-                changer.text = script + "setInterval(chanageHelp,3000);";
+                changer.text = script + "setInterval(changeHelp,3000);";
                 ((IHTMLDOMNode)words).appendChild((IHTMLDOMNode)changer);
             }
         }
