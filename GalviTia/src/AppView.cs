@@ -90,11 +90,9 @@ namespace GalviTia
 				//隐藏窗体
 				this.Hide();
 				Server.Register(this.Port, "GalviTia.Data.Diplomat,GalviTia.Data");
-				AppMessage smg=AppMessage.Current;
-				smg.Messaging+=new MessageEvent(msg_Messaging);
+				AppMessage.Current.Messaging+=new MessageEvent(msg_Messaging);
 				DownLang();
-				GalviTia.Data.WordLineSender wsender=GalviTia.Data.WordLineSender.Instance;
-				wsender.Start(0);
+				WordLineSender.Instance.Start(0);
 				uptimer.Enabled=true;
 			}
 			catch(Exception ex)
