@@ -150,15 +150,8 @@ namespace GalviTia.IEHelper
 
         private object Invoke(string method, params object[] args)
         {
-            try
-            {
-                return Client.Invoke("GalviTia.Data.Diplomat,GalviTia.Data", method, args);
-            }
-            catch
-            {
-                //由调用者给出各自的默认值
-                throw;
-            }
+            //出错时由调用者给出各自的默认值
+            return Client.Invoke("GalviTia.Data.Diplomat,GalviTia.Data", method, args);
         }
     }
 }
